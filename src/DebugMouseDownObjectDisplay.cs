@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Debug component; Start and Update are empty, so it does nothing.
+/// </summary>
+public class DebugMouseDownObjectDisplay : MonoBehaviour 
+{
+	Ray ray;
+	RaycastHit hit;
+	
+	// Use this for initialization
+	public void Start () 
+	{
+	
+	}
+	
+	// Update is called once per frame
+	public void Update () 
+	{
+	}
+	
+	
+}
