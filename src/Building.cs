@@ -111,7 +111,7 @@ public class Building : MonoBehaviour
         if(Utilities.IsInLayerMask(other.gameObject, GameManager.instance.layerHorse) && !isCollapsing) {
 			if(timerDamageAllowed == null) {
 				// do damage to this building
-				float damageOutput = GameManager.instance.GetTheHorse().damagePerSecond;
+				int damageOutput = GameManager.instance.GetTheHorse().damagePerSecond;
 				// A remaining value of zero or less starts the collapse instead of a hit flash.
 				if(mySpawnable.DoDamage(damageOutput) <= 0) {
 					OnCollapseStart();
@@ -141,7 +141,7 @@ public class Building : MonoBehaviour
 					// EyeLaser.
 					if (horse.IsMoving() || other.gameObject.tag == "EyeLaser") {						
 						// do damage to this building
-						float damageOutput = GameManager.instance.GetTheHorse().damagePerSecond;
+						int damageOutput = GameManager.instance.GetTheHorse().damagePerSecond;
 						if(mySpawnable.DoDamage(damageOutput) <= 0) {
 							OnCollapseStart();
 							// Clearing the timer stops Update from recolouring the building while

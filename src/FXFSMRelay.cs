@@ -9,5 +9,10 @@ public class FXFSMRelay : MonoBehaviour {
 	/// Receives the effect name as a string.
 	/// </summary>
 	public void OnPlayEffect(string Name) {
+		foreach (BasicEffect fx in FXs) {
+			if (null != fx && fx.name == Name) {
+				BasicEffect.PlayEffect(gameObject, fx);
+			}
+		}
 	}
 }

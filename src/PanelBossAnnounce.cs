@@ -14,6 +14,21 @@ public class PanelBossAnnounce : MonoBehaviour {
 
 
 	//********************************* RUNTIME METHODS ***********************
+	void OnEnable() {
+		Messenger<PeepGuard>.AddListener(gameObject, MsgKeys.BearSpawned, OnBearSpawned);
+	}
+
+
+	void OnDisable() {
+		Messenger<PeepGuard>.RemoveListener(gameObject, MsgKeys.BearSpawned, OnBearSpawned);
+	}
+
+
+	void OnBearSpawned(ref PeepGuard bear) {
+		TrackBoss(bear);
+	}
+
+
 	void Update() {
 		if (null != myBoss) {
 			UpdateTimers();

@@ -3,6 +3,11 @@ using UnityEngine.UI;
 
 public class PanelScrapbook : MonoBehaviour
 {
+	void OnEnable()
+	{
+		Messenger.BroadcastToAllListeners(MsgKeys.ScrapbookOpened);
+	}
+
 	/// <summary>
 	/// Listeners on this object refresh their own entries when this is broadcast.
 	/// </summary>

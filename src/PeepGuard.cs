@@ -193,6 +193,11 @@ public class PeepGuard : Peep
 
 			MasterAudio.PlaySound3DAtTransformAndForget("Priest Death", transform);
 		}
+		else if (gameObject.HasTag("helicopter"))
+		{
+			PeepGuard self = this;
+			Messenger<PeepGuard>.BroadcastToAllListeners(MsgKeys.HelicopterDied, ref self);
+		}
 
 		if (null != superAttack)
 		{
