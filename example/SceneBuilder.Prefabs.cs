@@ -1,12 +1,13 @@
 // The scene's prefabs, kept under the inactive "Prefabs" root: effects, the soul, peeps, the police guard,
 // buildings (with their collapse animation) and the characters (horses). Missing art is a blank sprite.
+using Pathfinding;
 using SmoothMoves;
 using UnityEngine;
 
 public static partial class SceneBuilder
 {
 	// A one-shot (or looping) particle effect that lives about `life` seconds once played.
-	internal static BasicEffect Fx(Scene s, string name, float life, bool loop = false, bool attach = false)
+	static BasicEffect Fx(Scene s, string name, float life, bool loop = false, bool attach = false)
 	{
 		GameObject go = Obj(name, s.Prefabs);
 		go.With<ParticleSystem>(p => { p.loop = loop; p.duration = 0.1f; p.emissionRate = 30f; p.startLifetime = life; p.startSpeed = 2f; });
@@ -15,10 +16,11 @@ public static partial class SceneBuilder
 
 	static void BuildPrefabs(Scene s)
 	{
-		s.SoulPrefab = Obj("Soul", s.Prefabs).With<Soul>(x => { x.evilValue = 3f; x.driftSpeed = 80f; });
+		s.SoulPrefab = Obj("Soul", s.Prefabs).With<Soul>(x => { x.driftSpeed = 80f; });
 		Art(s.SoulPrefab.gameObject, "Glow");
 
 		s.PeepPrefab = MakePeep<Peep>(s, "Peep", "peep", 1, 8f);
+		s.PedestrianPrefab = MakePeep<Peep>(s, "Pedestrian", "peep", 1, 8f);
 		s.PolicePrefab = MakePolice(s);
 
 		s.BuildingPrefab = MakeBuilding(s, "Building", 16f, 16f, 1500f, null, null);
@@ -103,7 +105,9 @@ public static partial class SceneBuilder
 		g.fxAttackMid = Fx(s, "FX Attack Mid", 0.2f);
 		g.fxAttackEnd = Fx(s, "FX Attack End", 0.2f);
 		g.fxStomp = Fx(s, "FX Stomp", 0.3f);
-		g.GetComponent<MoverPathfinder>().calculateNewPathAtEveryWaypoint = true;
+		g.tryToRunAwayFromHorse = false;
+		MoverPathfinder mover = g.GetComponent<MoverPathfinder>();
+		mover.calculateNewPathAtEveryWaypoint = mover.accelerateBetweenMinMaxSpeeds = true;
 		return g;
 	}
 
@@ -118,6 +122,7 @@ public static partial class SceneBuilder
 		bg.gameObject.With<Animator>(a => { a.AddState("Idle", 0f); a.AddState("Collapsing", 1f, "OnAnimationFinished"); });
 		bg.gameObject.With<AnimationFinishedRelay>(r => r.receiver = b);
 		SpriteRenderer lights = null == tag ? Art(b, "Lights") : null;
+		if (null == tag && null == landmark) b.With<SpriteMask>();	// a fixed mask, shown by SpriteMaskManager at spawn
 		b.With<Spawnable>(sp => { sp.startingHitPoints = 1; sp.colliderForValidSpawnPlacement = box; sp.m_DeathEffect = Fx(s, name + " FX Rubble", 0.5f); });
 		BasicEffect hit = Fx(s, name + " FX Hit", 0.2f);
 		hit.m_AnimationToPlayOnObject = new AnimationClip { name = "Shake", length = 0.3f };
@@ -131,6 +136,8 @@ public static partial class SceneBuilder
 			x.FXBuildingCollapsePrefab = Fx(s, name + " FX Collapse", 1f);
 			x.minSouls = 1;
 			x.maxSouls = null != landmark ? 4 : 2;
+			x.useDynamicMask = null != landmark;	// a mask made at collapse
+			x.spriteMaskSize = new Vector2(w, h);
 		});
 	}
 

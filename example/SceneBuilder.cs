@@ -27,7 +27,7 @@ public class Scene
 	public SpawnerBatch PeepSpawner, PoliceSpawner;
 	public GameObject[] Characters;
 	public Building BuildingPrefab, TreePrefab, LandmarkPrefab;
-	public Peep PeepPrefab;
+	public Peep PeepPrefab, PedestrianPrefab;	// peeps out of the rubble (GameManager.peepPrefab), peeps of the street spawner
 	public PeepGuard PolicePrefab;
 	public Soul SoulPrefab;
 
@@ -70,6 +70,8 @@ public static partial class SceneBuilder
 	// Roads: a Grid x Grid lattice of nodes Spacing apart, centred on the origin; blocks fill the squares between.
 	public const int Grid = 5;
 	public const float Spacing = 120f, BlockSize = 100f;
+	// The orthographic camera shows 2 * ViewHalfHeight units from bottom to top.
+	public const float ViewHalfHeight = 60f;
 
 	static readonly Sprite blank = new Sprite { name = "placeholder" };
 
@@ -101,7 +103,7 @@ public static partial class SceneBuilder
 
 	// ---- helpers ----
 
-	internal static GameObject Obj(string name, GameObject parent, float x = 0f, float y = 0f, int layer = -1)
+	static GameObject Obj(string name, GameObject parent, float x = 0f, float y = 0f, int layer = -1)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
@@ -110,24 +112,24 @@ public static partial class SceneBuilder
 		return go;
 	}
 
-	internal static T With<T>(this GameObject go, Action<T> init = null) where T : Component
+	static T With<T>(this GameObject go, Action<T> init = null) where T : Component
 	{
 		T c = go.AddComponent<T>();
 		if (null != init) init(c);
 		return c;
 	}
 
-	internal static BoxCollider Box(GameObject go, float w, float h, float d = 10f)
+	static BoxCollider Box(GameObject go, float w, float h, float d = 10f)
 	{
 		return go.With<BoxCollider>(c => { c.size = new Vector3(w, h, d); c.isTrigger = true; });
 	}
 
-	internal static SphereCollider Sphere(GameObject go, float r, float x = 0f, float y = 0f)
+	static SphereCollider Sphere(GameObject go, float r)
 	{
-		return go.With<SphereCollider>(c => { c.radius = r; c.center = new Vector3(x, y, 0f); c.isTrigger = true; });
+		return go.With<SphereCollider>(c => { c.radius = r; c.isTrigger = true; });
 	}
 
-	internal static SpriteRenderer Art(GameObject parent, string name)
+	static SpriteRenderer Art(GameObject parent, string name)
 	{
 		return Obj(name, parent).With<SpriteRenderer>(r => r.sprite = blank);
 	}
@@ -207,13 +209,19 @@ public static partial class SceneBuilder
 				if (i == 1 && j == 1) Tags(block, "platte");
 				Building[] kinds = landmark ? new[] { s.LandmarkPrefab } : park ? new[] { s.TreePrefab }
 					: new[] { s.BuildingPrefab, s.BuildingPrefab, s.BuildingPrefab, s.TreePrefab };
+				// Two nodes along each side, clear of the crossings (a horse standing on a node reaches no
+				// building); the landmark stands alone in the middle of its south side.
 				int n = 0;
-				for (int x = -1; x <= 1; x++)
-					for (int y = -1; y <= 1; y++)
-						if ((x != 0 || y != 0) && (!landmark || (x == 0 && y == -1)))
-							Obj("Spawn Node " + n, block, x * e, y * e).With<SpawnNode>(node => node.sortOrder = n++);
+				for (int side = 0; side < 4; side++)
+					for (int k = -1; k <= 1; k += 2)
+					{
+						if (landmark && (side != 0 || k > 0)) continue;
+						float along = landmark ? 0f : k * e * 0.55f, across = side % 2 == 0 ? -e : e;
+						float x = side < 2 ? along : across, y = side < 2 ? across : along;
+						Obj("Spawn Node " + n, block, x, y).With<SpawnNode>(node => node.sortOrder = n++);
+					}
 				block.With<SpawnerBatchByNodes>(sp => {
-					sp.m_SpawnablePrefabs = kinds;
+					sp.m_SpawnablePrefabs = Array.ConvertAll(kinds, k => k.GetComponent<Spawnable>());
 					sp.m_MaxNumberAlive = n;
 					sp.m_NumBatchesToSpawn = -1;
 					sp.spawnOnGameStart = false;
@@ -233,7 +241,7 @@ public static partial class SceneBuilder
 		GameObject cam = Obj("Main Camera", s.Root, 0f, 0f, 0);
 		cam.tag = "MainCamera";
 		cam.transform.localPosition = new Vector3(0f, 0f, -10f);
-		s.Camera = cam.With<Camera>(c => { c.orthographic = true; c.orthographicSize = 60f; c.backgroundColor = Color.black; });
+		s.Camera = cam.With<Camera>(c => { c.orthographic = true; c.orthographicSize = ViewHalfHeight; c.backgroundColor = Color.black; });
 		cam.With<Rigidbody>(r => r.isKinematic = true);
 		cam.With<FollowTransform>(f => f.followZ = false);
 		TweenClearColor damageTint = cam.With<TweenClearColor>(t => { t.duration = 0.5f; t.to = Color.black; });
@@ -245,12 +253,13 @@ public static partial class SceneBuilder
 		});
 		cam.With<CameraSpawnMonitor>(m => m.tweenSpawnNotification = spawnTint);
 
-		float w = 2f * 60f * Screen.width / Screen.height, h = 120f;
+		float h = 2f * ViewHalfHeight, w = h * Screen.width / Screen.height;
 		s.Game.spawnablesActivatorCollider = Trigger(s, cam, "Spawn Activator", LayerActivator, w, h, 60f);
 		Trigger(s, cam, "Spawn Culler", LayerCuller, w, h, 240f);
 
-		s.PeepSpawner = StreetSpawner(cam, "Peep Spawner", w, h, s.PeepPrefab, 10, 2, 1.5f, 3f, 1f);
-		s.PoliceSpawner = StreetSpawner(cam, "Police Spawner", w, h, s.PolicePrefab, 2, 1, 12f, 20f, 20f);
+		s.PeepSpawner = StreetSpawner(cam, "Peep Spawner", w, h, s.PedestrianPrefab.GetComponent<Spawnable>(), 10, 2, 1.5f, 3f, 1f, false);
+		s.PoliceSpawner = StreetSpawner(cam, "Police Spawner", w, h, s.PolicePrefab.GetComponent<Spawnable>(), 2, 1, 12f, 20f, 5f, true);
+		s.PoliceSpawner.spawnerConditions = s.PoliceSpawner.gameObject.With<Conditions>(c => { c.requireGameTimeMinimum = true; c.gameTimeMinimum = 15f; });
 	}
 
 	static BoxCollider Trigger(Scene s, GameObject cam, string name, int layer, float w, float h, float extra)
@@ -261,15 +270,16 @@ public static partial class SceneBuilder
 		return Box(go, w + extra, h + extra, 40f);
 	}
 
-	// Spawns on free street spots in view, on a timer.
-	static SpawnerBatch StreetSpawner(GameObject cam, string name, float w, float h, Spawnable prefab, int max, int batch, float min, float maxTime, float delay)
+	// Spawns batches on free street spots in view (its box, away from blocks and buildings) every minWait to
+	// maxWait seconds after a first delay; on the "Ignore Raycast" layer, which nothing reads.
+	static SpawnerBatch StreetSpawner(GameObject cam, string name, float w, float h, Spawnable prefab, int max, int batch, float minWait, float maxWait, float delay, bool waitWhileAlive)
 	{
 		GameObject go = Obj(name, cam, 0f, 0f, 2);
 		go.transform.localPosition = new Vector3(0f, 0f, 10f);
 		Box(go, w, h);
 		SpawnerTimer timer = go.With<SpawnerTimer>(t => {
-			t.m_SpawnTimeIntervalMin = min; t.m_SpawnTimeIntervalMax = maxTime; t.m_InitialDelay = delay;
-			t.m_pauseTimerWhileSpawnsAreAlive = max <= 2;
+			t.m_SpawnTimeIntervalMin = minWait; t.m_SpawnTimeIntervalMax = maxWait; t.m_InitialDelay = delay;
+			t.m_pauseTimerWhileSpawnsAreAlive = waitWhileAlive;
 		});
 		SpawnerBatch sp = go.With<SpawnerBatch>(b => {
 			b.m_SpawnablePrefabs = new[] { prefab };

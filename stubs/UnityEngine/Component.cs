@@ -15,13 +15,10 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(methodName, parameter, options); }
 
 		// Called on each cloned component after Instantiate copied the fields, before Awake: stand-ins copy or reset
 		// the state they keep in shared instances (collections, events).
@@ -87,7 +84,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Pending { owner = this, name = methodName, due = Time.time + time, seq = ++Host.seq }); }
 		public void CancelInvoke() { Host.invokes.RemoveAll(p => p.owner == this); }
 		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(p => p.owner == this && p.name == methodName); }
-		public bool IsInvoking(string methodName) { return Host.invokes.Exists(p => p.owner == this && p.name == methodName); }
 
 		// Runs to the first yield now; then resumed by the loop. Deactivating or destroying the object stops it.
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -103,8 +99,6 @@ namespace UnityEngine
 			Host.Step(co);
 			return co;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Host.StopCoroutines(null, this); }
 	}
 
 	public class YieldInstruction { }

@@ -34,7 +34,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return selfActive; } }
 		public bool activeInHierarchy { get { return selfActive && !destroyed && (transform.par == null || transform.par.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -148,11 +147,6 @@ namespace UnityEngine
 		{
 			foreach (var c in components) if (c is T r) return r;
 			return default(T);
-		}
-		public Component GetComponent(Type type)
-		{
-			foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-			return null;
 		}
 		public T[] GetComponents<T>()
 		{

@@ -21,7 +21,7 @@ namespace UnityEngine
 	// Host side: the example and tests build objects, then step the loop with Frame/Run.
 	public static class Host
 	{
-		public const float FrameTime = 0.02f;
+		internal const float FrameTime = 0.02f;
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		internal static readonly List<Pending> invokes = new List<Pending>();

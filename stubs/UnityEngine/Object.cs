@@ -9,7 +9,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int lastId;
-		readonly int id = ++lastId;
+		int id = ++lastId;
 		string objName = "";
 		internal bool destroyed;
 
@@ -23,9 +23,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !Dead(o); }
 
-		public static Object Instantiate(Object original) { return Clone(original, false, default, default); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, default, default); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, true, position, rotation); }
 
 		// Destroy happens at the end of the frame (or once the scaled delay has passed); DestroyImmediate now.
@@ -48,16 +46,15 @@ namespace UnityEngine
 		static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			var map = new Dictionary<Object, Object>();
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			if (src == null)
 			{
-				var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				map[original] = copy;
-				CopyFields(original, copy, map);
+				var copy = (Object)original.MemberwiseClone();
+				copy.id = ++lastId;
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
+			var map = new Dictionary<Object, Object>();
 			GameObject root = Build(src, null, map);
 			root.name = src.name + "(Clone)";
 			foreach (var pair in map)

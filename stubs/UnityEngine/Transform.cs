@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Vector3 lp, ls = Vector3.one;
@@ -27,7 +25,6 @@ namespace UnityEngine
 			set { var q = value.Normalized(); lr = par == null ? q : Quaternion.Inverse(par.rotation) * q; }
 		}
 		public Vector3 lossyScale { get { return par == null ? ls : Vector3.Scale(par.lossyScale, ls); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -73,7 +70,6 @@ namespace UnityEngine
 
 		public Transform root { get { return par == null ? this : par.root; } }
 		public int childCount { get { return kids.Count; } }
-		public Transform GetChild(int index) { return kids[index]; }
 		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
 
 		public void LookAt(Transform target) { LookAt(target.position); }
@@ -82,11 +78,7 @@ namespace UnityEngine
 			var d = worldPosition - position;
 			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, Vector3.up);
 		}
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) localRotation = lr * q; else rotation = q * rotation;
-		}
+		public void Rotate(Vector3 axis, float angle) { localRotation = lr * Quaternion.AngleAxis(angle, axis); }
 	}
 
 	// A UI object's transform: anchoredPosition is the local x/y (anchors at the parent's pivot); the rect is
