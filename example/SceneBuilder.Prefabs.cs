@@ -184,7 +184,8 @@ public static partial class SceneBuilder
 		Sphere(aura, 18f);
 		aura.With<HorseAura>();
 
-		h.With<MoverNearestNodeInDirection>(m => { m.speed = m.maxSpeed = speed; m.minSpeed = 10f; m.objectsToFlip = new[] { body }; });
+		// maxSpeed leaves room for stacked swipes (speedFactor up to 2), which the mover clamps to it.
+		h.With<MoverNearestNodeInDirection>(m => { m.speed = speed; m.maxSpeed = speed * 2f; m.minSpeed = 10f; m.objectsToFlip = new[] { body }; });
 		BasicEffect hoofDust = Fx(s, name + " FX Hoof Dust", 0.3f), hoofBlast = Fx(s, name + " FX Hoof Blast", 0.6f);
 		h.With<Horse>(x => {
 			x.myEyeLaser = eye;

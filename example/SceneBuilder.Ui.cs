@@ -198,7 +198,7 @@ public static partial class SceneBuilder
 		GameManager game = s.Game;
 		GUIManager gui = s.Gui;
 		UnityAction[] restart = {
-			s.EndGame.OnRestartClick, () => gui.ClosePanel(pause), () => gui.ClosePanel(end), () => hud.SetActive(true),
+			s.EndGame.OnRestartClick, () => gui.ClosePanel(pause), () => gui.ClosePanel(end), s.EndGame.OnPanelFinishedDeactivating, () => hud.SetActive(true),
 			s.Destruction.OnRestart, () => game.RestartGame(true), () => curtains.SetActive(true), s.Curtains.OpenCurtains };
 		UnityAction[] toMenu = { () => gui.ClosePanel(pause), () => gui.ClosePanel(hud), () => game.backToMainMenu(true) };
 		Btn(s, menu, "play", () => hud.SetActive(true), s.Destruction.OnStartGame, () => gui.ClosePanel(menu),

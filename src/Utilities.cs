@@ -38,22 +38,20 @@ public static class Utilities
 	}
 
 	/// <summary>
-	/// True when the point projects onto segment AB, comparing only the axes asked for; a and b on the
-	/// same spot give false. Example: point (5,1,0) lies between (0,0,0) and (10,0,0) on x and y.
+	/// True when, on each axis asked for, the point lies between A and B (inside the box they span).
+	/// Example: (5,0,0) lies between (0,0,0) and (10,0,0) on x and y; (5,1,0) does not.
 	/// </summary>
 	public static bool IsPointBetweenAB(Vector3 point, Vector3 a, Vector3 b, bool useX, bool useY, bool useZ, bool inclusive)
 	{
-		Vector3 ab = b - a;
-		Vector3 ap = point - a;
-		float dot = (useX ? ab.x * ap.x : 0f) + (useY ? ab.y * ap.y : 0f) + (useZ ? ab.z * ap.z : 0f);
-		float lengthSquared = (useX ? ab.x * ab.x : 0f) + (useY ? ab.y * ab.y : 0f) + (useZ ? ab.z * ab.z : 0f);
-		if (lengthSquared <= 0f)
-		{
-			return false;
-		}
+		return (!useX || IsBetween(point.x, a.x, b.x, inclusive))
+			&& (!useY || IsBetween(point.y, a.y, b.y, inclusive))
+			&& (!useZ || IsBetween(point.z, a.z, b.z, inclusive));
+	}
 
-		float t = dot / lengthSquared;
-		return inclusive ? (t >= 0f && t <= 1f) : (t > 0f && t < 1f);
+	static bool IsBetween(float value, float a, float b, bool inclusive)
+	{
+		float min = Mathf.Min(a, b), max = Mathf.Max(a, b);
+		return inclusive ? (value >= min && value <= max) : (value > min && value < max);
 	}
 
 	/// <summary>
