@@ -209,7 +209,6 @@ public class EngineTests
 			win.m_CameraOffset = new Vector3(0f, 5f, 0f);
 			win.transform.rotation = Quaternion.AngleAxis(45f, Vector3.forward);
 		});
-		Host.Frame();
 		Messenger.Broadcast(win.gameObject, "Success");
 		Assert.Equal(Quaternion.identity, win.transform.rotation);
 		BasicEffect fx = s.Game.fxManager.GetComponentInChildren<BasicEffect>();
@@ -235,7 +234,7 @@ public class EngineTests
 	public void SizeColliderToCameraSizesABoxToTheCamerasView()
 	{
 		BoxCollider box = null;
-		Scene s = Play.NewScene(sc => {
+		Play.NewScene(sc => {
 			GameObject go = Add(sc.Camera.gameObject, "View Trigger");
 			box = go.AddComponent<BoxCollider>();
 			SizeColliderToCamera z = go.AddComponent<SizeColliderToCamera>();
