@@ -22,12 +22,6 @@ public class CityTests
 		public bool Find(Collider prefab, out Vector3 spot) { spot = Vector3.zero; return GetNewObjectPosition(prefab, ref spot); }
 	}
 
-	static void AtOrigin(Scene s)
-	{
-		s.DebugSettings.spawnHorseAtSpecificPosition = true;
-		s.DebugSettings.spawnAtPosition = Vector3.zero;
-	}
-
 	static CityBlock Block(Scene s, int i, int j) { return s.Blocks.Find(b => b.name == "Block " + i + "," + j); }
 
 	static int Standing(CityBlock b) { return b.GetComponentsInChildren<Building>().Length; }
@@ -47,7 +41,7 @@ public class CityTests
 	public void GallopingHorseTramplesLandmarkIntoScoreNoticePeepsAndDespawn()
 	{
 		Scene s = Play.Round(sc => {
-			AtOrigin(sc);
+			Play.HorseAt(sc, Vector3.zero);
 			sc.Characters[0].GetComponent<Mover>().speed = 15f;	// slow enough to stay on the landmark for a second hit
 			sc.LandmarkPrefab.GetComponent<Spawnable>().startingHitPoints = 2;
 			sc.BuildingPrefab.GetComponent<Spawnable>().startingHitPoints = sc.TreePrefab.GetComponent<Spawnable>().startingHitPoints = 100;
@@ -101,7 +95,7 @@ public class CityTests
 	[Fact]
 	public void BlockSpawnsItsBuildingsOnceInViewAndCullsThemWhenTheCullerLeaves()
 	{
-		Scene s = Play.Round(AtOrigin);
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		CityBlock near = Block(s, 1, 1), far = Block(s, 3, 3);
 		int nodes = near.GetComponentsInChildren<SpawnNode>().Length;
 		Assert.Equal(nodes, Standing(near));
@@ -123,7 +117,7 @@ public class CityTests
 	[Fact]
 	public void SpawnPositionAvoidsFilterLayersAndCameraViewOrGivesUp()
 	{
-		Scene s = Play.Round(AtOrigin);
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		SpotFinder finder = new GameObject("Spot Finder").AddComponent<SpotFinder>();
 		BoxCollider area = finder.gameObject.AddComponent<BoxCollider>();
 		area.size = new Vector3(480f, 480f, 10f);	// the whole city
@@ -156,7 +150,7 @@ public class CityTests
 	[Fact]
 	public void LastBuildingDestroyedOpensTheBlocksVoidOnce()
 	{
-		Scene s = Play.Round(AtOrigin);
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		CityBlock block = Block(s, 2, 2);	// the landmark's block: one building
 		Voidable voidable = block.GetComponent<Voidable>();
 		Building landmark = block.GetComponentInChildren<Building>();

@@ -129,7 +129,7 @@ public class EngineTests
 	[Fact]
 	public void MainCameraFollowsTheGallopingHorse()
 	{
-		Scene s = Play.Round(sc => { sc.DebugSettings.spawnHorseAtSpecificPosition = true; sc.DebugSettings.spawnAtPosition = Vector3.zero; });
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		Vector3 start = s.Horse.transform.position;
 		Commands.Drag(s, SceneBuilder.Spacing, 0f);
 		Host.Run(2f);

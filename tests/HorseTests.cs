@@ -6,25 +6,11 @@ using Xunit;
 
 public class HorseTests
 {
-	// Setup hook: the horse starts on the road crossing at the origin.
-	static void AtOrigin(Scene s)
-	{
-		s.DebugSettings.spawnHorseAtSpecificPosition = true;
-		s.DebugSettings.spawnAtPosition = Vector3.zero;
-	}
-
-	// On a road: x or y lies on the lattice of road nodes.
-	static bool OnRoad(Vector3 p)
-	{
-		float o = (SceneBuilder.Grid - 1) * SceneBuilder.Spacing / 2f;
-		float dx = Mathf.Abs(Mathf.Repeat(p.x + o + 60f, SceneBuilder.Spacing) - 60f), dy = Mathf.Abs(Mathf.Repeat(p.y + o + 60f, SceneBuilder.Spacing) - 60f);
-		return dx < 1.5f || dy < 1.5f;
-	}
 
 	[Fact]
 	public void SwipeShowsArrowAndGallopsNodeToNodeAlongRoads()
 	{
-		Scene s = Play.Round(AtOrigin);
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		Horse h = s.Horse;
 		GameObject arrow = h.directionArrow.spriteRenderers[0].gameObject;
 		Assert.Equal("Idle", Commands.StateName(h));
@@ -49,7 +35,7 @@ public class HorseTests
 		for (int i = 0; i < 150; i++)
 		{
 			Host.Frame();
-			Assert.True(OnRoad(h.transform.position), "off road at " + h.transform.position);
+			Assert.True(Play.OnRoad(h.transform.position, 1.5f), "off road at " + h.transform.position);
 		}
 		Assert.InRange(h.transform.position.x, 238f, 242f);
 		Assert.True(h.transform.position.y > SceneBuilder.Spacing, "did not pass the next node north: " + h.transform.position);
@@ -67,7 +53,7 @@ public class HorseTests
 	public void StackedSwipesSpeedUpOnlyWhileVoidPowerLasts()
 	{
 		// On the road south of the landmark's block (a trampled landmark would void its block: more void power).
-		Scene s = Play.Round(sc => { AtOrigin(sc); sc.DebugSettings.spawnAtPosition = new Vector3(0f, -SceneBuilder.Spacing, 0f); });
+		Scene s = Play.Round(sc => Play.HorseAt(sc, new Vector3(0f, -SceneBuilder.Spacing, 0f)));
 		Horse h = s.Horse;
 		Mover mover = h.GetComponent<Mover>();
 		h.voidPowerCurrent = 0.04f;	// a little void power: about 0.6 s of galloping on two stacked swipes
@@ -93,7 +79,7 @@ public class HorseTests
 	[Fact]
 	public void NavigationBlockerRulesOutTheNeighbourBehindIt()
 	{
-		Scene s = Play.Round(AtOrigin);
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		Vector3 northEast = new Vector3(1f, 0.8f, 0f).normalized, east = new Vector3(120f, 0f, 0f);
 		GraphNode start = null;
 		Assert.Same(s.Roads.GetNearestNode(east), s.Roads.GetNearestNodeInPreferredDirection(Vector3.zero, northEast, ref start));
@@ -119,7 +105,7 @@ public class HorseTests
 	[Fact]
 	public void DoubleTapRearsUpThenStandsOnRearUpComplete()
 	{
-		Scene s = Play.Round(AtOrigin);
+		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
 		Horse h = s.Horse;
 		Commands.Drag(s, 50f, 0f);
 		Host.Run(0.5f);

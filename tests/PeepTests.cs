@@ -29,12 +29,6 @@ public class PeepTests
 		return PoolBoss.Spawn(prefab.transform, at, Quaternion.identity).GetComponent<T>();
 	}
 
-	static bool OnRoad(Vector3 p)
-	{
-		float s = SceneBuilder.Spacing;
-		return Mathf.Abs(p.x - s * (float)System.Math.Round(p.x / s)) < 4f || Mathf.Abs(p.y - s * (float)System.Math.Round(p.y / s)) < 4f;
-	}
-
 	[Fact]
 	public void SpawnedPeepWalksItsRoadPathNodeByNodeThenAsksForANewOne()
 	{
@@ -42,8 +36,7 @@ public class PeepTests
 		Scene s = Play.Round(x => {
 			spawned = Collect(x);
 			// The horse waits off the roads, below the city, and the culler covers the whole city.
-			x.DebugSettings.spawnHorseAtSpecificPosition = true;
-			x.DebugSettings.spawnAtPosition = new Vector3(0f, -330f, 0f);
+			Play.HorseAt(x, new Vector3(0f, -330f, 0f));
 			foreach (SizeColliderToCamera z in x.Camera.GetComponentsInChildren<SizeColliderToCamera>(true))
 				if (z.gameObject.layer == SceneBuilder.LayerCuller) z.additionalSizing = new Vector3(2000f, 2000f, 40f);
 			MoverPathfinder m = x.PedestrianPrefab.GetComponent<MoverPathfinder>();
@@ -67,7 +60,7 @@ public class PeepTests
 		} while (path.vectorPath.Count < 2);
 		List<Vector3> nodes = new List<Vector3>(path.vectorPath);
 		bool onRoads = true;
-		Assert.True(Play.RunUntil(() => { onRoads &= OnRoad(p.transform.position); return mover.myCurrentPath != path; }, 30f), "path not finished");
+		Assert.True(Play.RunUntil(() => { onRoads &= Play.OnRoad(p.transform.position, 4f); return mover.myCurrentPath != path; }, 30f), "path not finished");
 
 		Assert.True(onRoads, "left the roads");
 		for (int i = 1; i < nodes.Count; i++)	// each step is one road of the graph

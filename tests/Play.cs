@@ -37,11 +37,18 @@ public static class Play
 		Assert.True(Commands.Click(s, button, TextWriter.Null), "no button " + button + " on screen");
 	}
 
-	public static string Status(Scene s)
+	// Setup: the horse starts at that spot (DebugManager's spawn position), e.g. a road node.
+	public static void HorseAt(Scene s, Vector3 spot)
 	{
-		StringWriter w = new StringWriter();
-		Commands.Status(s, w);
-		return w.ToString();
+		s.DebugSettings.spawnHorseAtSpecificPosition = true;
+		s.DebugSettings.spawnAtPosition = spot;
+	}
+
+	// On a road: x or y lies within `tolerance` of a line of road nodes.
+	public static bool OnRoad(Vector3 p, float tolerance)
+	{
+		float s = SceneBuilder.Spacing;
+		return Mathf.Abs(p.x - s * (float)Math.Round(p.x / s)) < tolerance || Mathf.Abs(p.y - s * (float)Math.Round(p.y / s)) < tolerance;
 	}
 
 	// Runs frames until the condition holds or the seconds run out; true if it held.

@@ -15,8 +15,7 @@ public class RoundTests
 	internal static Scene RoundAt(float x, float y, Action<Scene> setup = null)
 	{
 		Scene s = Play.NewScene(c => {
-			c.DebugSettings.spawnHorseAtSpecificPosition = true;
-			c.DebugSettings.spawnAtPosition = new Vector3(x, y, 0f);
+			Play.HorseAt(c, new Vector3(x, y, 0f));
 			setup?.Invoke(c);
 		});
 		Play.Click(s, "play");
