@@ -17,12 +17,11 @@ public static class Commands
 	public static bool Execute(Scene scene, string line, TextWriter output)
 	{
 		string[] w = (line ?? "").Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		if (w.Length == 0 || w[0].StartsWith("#")) return true;
+		if (w.Length == 0) return true;
 		float a = 0f, b = 0f;
 		switch (w[0].ToLowerInvariant())
 		{
 			case "quit": return false;
-			case "help": output.WriteLine(Help); break;
 			case "status": Status(scene, output); break;
 			case "background": Host.ApplicationPause(true); break;
 			case "foreground": Host.ApplicationPause(false); break;

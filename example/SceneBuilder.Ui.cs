@@ -200,12 +200,14 @@ public static partial class SceneBuilder
 		UnityAction[] restart = {
 			s.EndGame.OnRestartClick, () => gui.ClosePanel(pause), () => gui.ClosePanel(end), s.EndGame.OnPanelFinishedDeactivating, () => hud.SetActive(true),
 			s.Destruction.OnRestart, () => game.RestartGame(true), () => curtains.SetActive(true), s.Curtains.OpenCurtains };
-		UnityAction[] toMenu = { () => gui.ClosePanel(pause), () => gui.ClosePanel(hud), () => game.backToMainMenu(true) };
+		// The store needs a character, so it is offered only back at the menu after a round.
+		GameObject storeButton = Btn(s, menu, "store", () => store.SetActive(true), () => game.showStore(true)).gameObject;
+		storeButton.SetActive(false);
+		UnityAction[] toMenu = { () => gui.ClosePanel(pause), () => gui.ClosePanel(hud), () => game.backToMainMenu(true), () => storeButton.SetActive(true) };
 		Btn(s, menu, "play", () => hud.SetActive(true), s.Destruction.OnStartGame, () => gui.ClosePanel(menu),
 			() => game.StartGame(false), () => curtains.SetActive(true), s.Curtains.OpenCurtains);
 		Btn(s, menu, "scrapbook", () => book.SetActive(true), s.Scrapbook.UpdateEntries);
 		Btn(s, menu, "howto", gui.OnClickHowToPlay);
-		Btn(s, menu, "store", () => store.SetActive(true), () => game.showStore(true));
 		Btn(s, menu, "quit", game.quitApp);
 		Btn(s, hud, "pause", () => game.PauseGame(true), () => pause.SetActive(true));
 		Btn(s, pause, "resume", () => gui.ClosePanel(pause), () => game.PauseGame(false));

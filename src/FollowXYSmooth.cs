@@ -103,7 +103,8 @@ public class FollowXYSmooth : MonoBehaviour
 
     void OnCenterCamera( ref Vector3 Pos)
     {
-        // Dropping the target keeps the camera out of follow mode until FollowMe.
+        // Dropping the target keeps the camera out of follow mode until FollowMe; meanwhile Move
+        // eases it to Pos.
         m_Cinematic = true;
         m_FollowTarget = null;
         SetPosition(Pos);
@@ -173,8 +174,8 @@ public class FollowXYSmooth : MonoBehaviour
 
     protected void Move()
     {
-        // Physics mode leaves motion to the Rigidbody.
-        if (m_FollowTarget != null && !m_UsePhysics)
+        // Physics mode leaves motion to the Rigidbody; a centre request moves it as a target does.
+        if ((m_FollowTarget != null || m_Cinematic) && !m_UsePhysics)
         {
             transform.position = Vector3.SmoothDamp(transform.position, m_FinalDestination, ref m_Velocity, m_MovementDamping);
         }

@@ -218,12 +218,10 @@ public class EngineTests
 		Assert.Null(rig.m_FollowTarget);	// a cinematic centre: no following, no panning
 		Vector3 pan = new Vector3(10f, 0f, 0f);
 		Messenger<Vector3>.Broadcast(rig.gameObject, "PanCamera", ref pan);
-		Host.Run(1f);
-		Near(new Vector3(0f, 0f, -10f), rig.transform.position, 0.01f);
-
-		Messenger<Transform>.Broadcast(rig.gameObject, "FollowMe", ref target);
 		Host.Run(2f);
 		Near(new Vector3(30f, 45f, -10f), rig.transform.position);	// the centre it was given
+
+		Messenger<Transform>.Broadcast(rig.gameObject, "FollowMe", ref target);
 		target.position = new Vector3(-20f, 0f, 0f);
 		Host.Run(2f);
 		Near(new Vector3(-20f, 0f, -10f), rig.transform.position);
