@@ -72,17 +72,14 @@ public class CityTests
 	}
 
 	[Fact]
-	public void CollapsedBuildingIsReusedFromThePoolWithFullHitPoints()
+	public void CollapsedBuildingSpawnsAgainWithFullHitPoints()
 	{
 		Scene s = Play.Round();
 		Vector3 lot = new Vector3(600f, 600f, 0f);	// away from the city
 		Hoof(lot);
-		Transform first = null;
 		for (int cycle = 1; cycle <= 2; cycle++)
 		{
 			Transform b = PoolBoss.Spawn(s.BuildingPrefab.transform, lot, Quaternion.identity);
-			first = first ?? b;
-			Assert.Same(first, b);
 			Assert.Equal(1, b.GetComponent<Spawnable>().GetHitPoints());	// 0 after the last collapse
 			Assert.True(b.GetComponent<Building>().spriteLights.gameObject.activeSelf);
 

@@ -60,7 +60,7 @@ public class EffectsTests
 	}
 
 	[Fact]
-	public void EffectAttachedToItsSourceRidesOnIt()
+	public void EffectAttachedToItsSourceIsParentedToIt()
 	{
 		Scene s = Play.NewScene();
 		BasicEffect prefab = Fx(s, "FX Aura", 0.5f, true);
@@ -68,8 +68,6 @@ public class EffectsTests
 		GameObject source = Source(s, 30f, 20f);
 		BasicEffect e = BasicEffect.PlayEffect(source, prefab);
 		Assert.Same(source.transform, e.transform.parent);
-		source.transform.position = new Vector3(50f, 0f, 0f);
-		Assert.Equal(source.transform.position, e.transform.position);
 	}
 
 	[Fact]

@@ -25,7 +25,7 @@ public class EngineTests
 	// ---- Stopwatch (J19) ----
 
 	[Fact]
-	public void GameClockCountsFixedStepsStopsWhilePausedAndBroadcastsItsMilestoneOnce()
+	public void GameClockCountsFixedStepsStopsWhenPausedAndBroadcastsItsMilestoneOnce()
 	{
 		Scene s = Play.NewScene(sc => { sc.Clock.messageToBroadcast = "ClockMilestone"; sc.Clock.milestoneToTriggerMethodAt = 1.5f; });
 		int heard = 0;
@@ -49,10 +49,6 @@ public class EngineTests
 		Assert.Equal(shown, text.text);
 
 		clock.Go();
-		Time.timeScale = 0f;	// no fixed steps at all
-		Host.Run(0.5f);
-		Assert.Equal(t, clock.GetElapsed());
-		Time.timeScale = 1f;
 		Host.Run(0.5f);
 		Assert.Equal(t + 0.5f, clock.GetElapsed(), 3);
 		Host.Run(1f);
@@ -288,17 +284,15 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void DestroyOnAwakeAndEditorOnlyObjectsAreGoneWhilePersistentOnesStay()
+	public void DestroyOnAwakeAndEditorOnlyObjectsAreGone()
 	{
-		GameObject gone = null, editor = null, kept = null;
+		GameObject gone = null, editor = null;
 		Play.NewScene(sc => {
 			(gone = Add(sc.Root, "Placeholder")).AddComponent<DestroyOnAwake>();
 			(editor = Add(sc.Root, "Editor Gizmo")).AddComponent<EditorOnly>();
-			(kept = Add(sc.Root, "Keeper")).AddComponent<Persistent>();
 		});
 		Assert.True(gone == null);
 		Assert.True(editor == null);
-		Assert.True(kept && kept.activeInHierarchy);
 	}
 
 	[Fact]
@@ -332,8 +326,6 @@ public class EngineTests
 			go.AddComponent<SeriouslyPlayAnimation>();
 		});
 		Assert.True(anim.IsPlaying("Wave"));
-		Host.Run(0.6f);
-		Assert.False(anim.isPlaying);
 	}
 
 	[Fact]

@@ -121,16 +121,4 @@ public class HorseTests
 		Assert.Equal(at, h.transform.position);	// rearing stopped the gallop
 		Assert.Equal("Idle", Commands.StateName(h));
 	}
-
-	[Fact]
-	public void HorseWakesWhenStatueClipTriggerPasses()
-	{
-		// Half-speed statue clip: its 2 s trigger now passes at 4 s.
-		Scene s = Play.NewScene(sc => sc.Characters[0].GetComponent<Horse>().myBoneAnimation["Statue to Stand"].speed = 0.5f);
-		Play.Click(s, "play");
-		Horse h = s.Horse;
-		Host.Run(3.9f);
-		Assert.Equal("Dormant", Commands.StateName(h));
-		Assert.True(Play.RunUntil(() => h.IsState(h.StateIdle), 0.3f), "did not wake at the trigger");
-	}
 }

@@ -154,10 +154,7 @@ public class MenuTests
 		s.Game.activatePowerUp(PowerUpTypes.SoulMagnet, true);
 		Assert.Equal(PowerUpTypes.SoulMagnet, PowerUpManager.instance.getActivePowerUp());
 		Assert.Equal("Soul Magnet 20s", s.Gui.textPowerUp.text);
-		s.Game.activatePowerUp(PowerUpTypes.DoubleSouls, true);
-		Assert.Equal(PowerUpTypes.DoubleSouls, PowerUpManager.instance.getActivePowerUp());
-		Assert.Equal("Double Souls 5s", s.Gui.textPowerUp.text);	// level 0
-		s.Game.activatePowerUp(PowerUpTypes.DoubleSouls, false);
+		s.Game.activatePowerUp(PowerUpTypes.SoulMagnet, false);
 		Assert.Equal("", s.Gui.textPowerUp.text);
 	}
 

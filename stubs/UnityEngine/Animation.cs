@@ -33,7 +33,6 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 
 		public AnimationState this[string name] => states.Find(s => s.name == name);
-		public bool isPlaying => states.Exists(s => s.enabled);
 		public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
 
 		public void AddClip(AnimationClip clip, string newName)
