@@ -14,7 +14,6 @@ namespace Pathfinding {
 		public static bool operator !=(Int3 a, Int3 b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Int3 i && this == i; }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public class GraphNode {

@@ -22,14 +22,14 @@ public static class PoolBoss {
 			prefabOf[inst] = prefab;
 		}
 		inst.gameObject.SetActive(true);
-		inst.gameObject.BroadcastMessage("OnSpawned", SendMessageOptions.DontRequireReceiver);
+		inst.gameObject.BroadcastMessage("OnSpawned", null, SendMessageOptions.DontRequireReceiver);
 		return inst;
 	}
 
 	// An object that did not come from Spawn is only deactivated.
 	public static void Despawn(Transform inst) {
 		if (null == inst) return;
-		inst.gameObject.BroadcastMessage("OnDespawned", SendMessageOptions.DontRequireReceiver);
+		inst.gameObject.BroadcastMessage("OnDespawned", null, SendMessageOptions.DontRequireReceiver);
 		inst.gameObject.SetActive(false);
 		if (prefabOf.TryGetValue(inst, out Transform prefab) && !free[prefab].Contains(inst)) free[prefab].Add(inst);
 	}

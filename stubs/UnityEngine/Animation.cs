@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: legacy Animation and Animator. Nothing is drawn; a played clip runs for its
-// length (scaled time) unless it loops. An Animator state plays for the length the scene gives it
+// length (scaled time). An Animator state plays for the length the scene gives it
 // (AddState, host-side) and at its end sends each of its animation events to its object by SendMessage.
 // Playing or cross-fading a clip stops the others of its layer at once; Animator.Play always starts the state over.
 using System.Collections;
@@ -7,13 +7,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+	public enum WrapMode { Default = 0, Once = 1 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class AnimationClip : Object
 	{
 		public float length = 1f;
-		public WrapMode wrapMode;
 	}
 
 	public class AnimationState
@@ -23,7 +22,7 @@ namespace UnityEngine
 		public bool enabled;
 		public int layer;
 		public WrapMode wrapMode;
-		public float speed = 1f, time;
+		internal float time;
 		internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 	}
 
@@ -38,7 +37,7 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			states.RemoveAll(s => s.name == newName);
-			states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
+			states.Add(new AnimationState { name = newName, clip = clip });
 		}
 
 		public void RemoveClip(AnimationClip clip) => states.RemoveAll(s => s.clip == clip);
@@ -74,8 +73,8 @@ namespace UnityEngine
 			foreach (AnimationState s in states.ToArray())
 			{
 				if (!s.enabled) continue;
-				s.time += Time.deltaTime * s.speed;
-				if (s.wrapMode != WrapMode.Loop && s.time >= s.clip.length) Stop(s);
+				s.time += Time.deltaTime;
+				if (s.time >= s.clip.length) Stop(s);
 			}
 		}
 
@@ -102,7 +101,7 @@ namespace UnityEngine
 			if (null == current || (time += Time.deltaTime) < current.length) return;
 			State ended = current;
 			current = null;
-			foreach (string e in ended.events) SendMessage(e);
+			foreach (string e in ended.events) gameObject.SendMessage(e);
 		}
 
 		internal override void OnCloned() => states = new Dictionary<string, State>(states);

@@ -14,11 +14,9 @@ namespace UnityEngine
 
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
 
 		// Called on each cloned component after Instantiate copied the fields, before Awake: stand-ins copy or reset
 		// the state they keep in shared instances (collections, events).
@@ -36,11 +34,7 @@ namespace UnityEngine
 
 		internal void Run(MethodInfo m, object[] args)
 		{
-			try
-			{
-				var r = m.Invoke(this, args);
-				if (r is IEnumerator e && this is MonoBehaviour mb) mb.StartCoroutine(e);
-			}
+			try { m.Invoke(this, args); }
 			catch (TargetInvocationException x) { Host.Report(x.InnerException); }
 			catch (ArgumentException x) { Host.Report(x); }
 		}
@@ -91,25 +85,23 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = this };
-			co.stack.Push(routine);
+			var co = new Coroutine { owner = this, routine = routine };
 			Host.coroutines.Add(co);
 			Host.Step(co);
 			return co;
 		}
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForEndOfFrame { }
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal object wait;
 		internal float resumeAt;
 		internal int frame;

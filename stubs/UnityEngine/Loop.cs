@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the player loop (driven by the host through Host), Time, Invoke and coroutine scheduling.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +9,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		static float scale = 1f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 		internal static int frame;
@@ -46,8 +44,7 @@ namespace UnityEngine
 			Time.total = Time.real = 0;
 			Time.frame = 0;
 			Time.timeScale = 1f;
-			Time.fixedDeltaTime = FrameTime;
-			Random.InitState(Random.Seed);
+			Random.Reseed();
 		}
 
 		public static void Run(float seconds)
@@ -68,9 +65,9 @@ namespace UnityEngine
 			Starts();
 			if (Time.timeScale > 0f)
 			{
-				Time.deltaTime = Time.fixedDeltaTime;
+				Time.deltaTime = FrameTime;
 				Each(1);
-				Physics.Step(Time.fixedDeltaTime);
+				Physics.Step(FrameTime);
 			}
 			Time.deltaTime = dt;
 			Starts();
@@ -162,34 +159,22 @@ namespace UnityEngine
 				if (eof != endOfFrame) continue;
 				if (!eof && co.frame == Time.frame) continue;
 				if (co.wait is WaitForSeconds && Time.time + Time.Slack < co.resumeAt) continue;
-				if (co.wait is Coroutine inner && !inner.done) continue;
 				Step(co);
 			}
 			coroutines.RemoveAll(co => co.done);
 		}
 
-		// Runs the coroutine to its next yield; a yielded IEnumerator runs nested.
+		// Runs the coroutine to its next yield.
 		internal static void Step(Coroutine co)
 		{
-			while (!co.done)
-			{
-				var top = co.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { Report(e); co.done = true; return; }
-				if (co.done) return;
-				if (!more)
-				{
-					co.stack.Pop();
-					if (co.stack.Count == 0) co.done = true;
-					continue;
-				}
-				if (top.Current is IEnumerator nested) { co.stack.Push(nested); continue; }
-				co.wait = top.Current;
-				co.frame = Time.frame;
-				if (co.wait is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
-				return;
-			}
+			bool more;
+			try { more = co.routine.MoveNext(); }
+			catch (Exception e) { Report(e); co.done = true; return; }
+			if (co.done) return;
+			if (!more) { co.done = true; return; }
+			co.wait = co.routine.Current;
+			co.frame = Time.frame;
+			if (co.wait is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
 		}
 	}
 }

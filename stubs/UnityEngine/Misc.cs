@@ -8,9 +8,9 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		internal const int Seed = 12345;
+		const int Seed = 12345;
 		static System.Random rng = new System.Random(Seed);
-		public static void InitState(int seed) { rng = new System.Random(seed); }
+		internal static void Reseed() { rng = new System.Random(Seed); }
 		public static int Range(int min, int max) { return min == max ? min : min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1); }
 		public static float Range(float min, float max) { return min + (max - min) * (float)(rng.Next(16777217) / 16777216.0); }
 	}
@@ -30,7 +30,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		public static string FilePath
 		{
-			get { return path ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
+			get { return path ?? Path.Combine(Environment.GetEnvironmentVariable("GAME_SAVE_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "saves"), "PlayerPrefs.txt"); }
 			set { path = value; }
 		}
 
@@ -72,10 +72,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool runInBackground { get; set; }
-		public static string persistentDataPath
-		{
-			get { return Environment.GetEnvironmentVariable("GAME_SAVE_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "saves"); }
-		}
 	}
 
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
@@ -120,7 +116,6 @@ namespace UnityEngine
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }

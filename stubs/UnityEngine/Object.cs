@@ -38,7 +38,7 @@ namespace UnityEngine
 		}
 		public static void DontDestroyOnLoad(Object target) { }
 
-		// Cloning: project components copy their public and [SerializeField] fields, engine and plug-in components
+		// Cloning: project components copy their public fields, engine and plug-in components
 		// (types of this assembly) copy all their fields; references into the cloned hierarchy are remapped.
 		static readonly HashSet<Type> coreTypes = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
 		static readonly Dictionary<Type, FieldInfo[]> copied = new Dictionary<Type, FieldInfo[]>();
@@ -112,7 +112,7 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo f)
 		{
-			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && Serializable(f.FieldType);
+			return f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false) && Serializable(f.FieldType);
 		}
 
 		static bool UserSerializable(Type t)

@@ -113,7 +113,7 @@ namespace UnityEngine
 				particles[i] = p;
 				if (p.inside && !was) entered.Insert(0, p);
 			}
-			if (entered.Count > 0) gameObject.SendMessage("OnParticleTrigger", SendMessageOptions.DontRequireReceiver);
+			if (entered.Count > 0) gameObject.SendMessage("OnParticleTrigger", null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		bool Inside(Vector3 pos)

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum QueryTriggerInteraction { Collide = 2 }
 
 	public static class Physics
 	{
@@ -69,15 +69,16 @@ namespace UnityEngine
 				if (live.Contains((a, b))) Send(a, b, was.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter");
 		}
 
-		static IEnumerable<Collider> Query(int layerMask, QueryTriggerInteraction query)
+		// Triggers are hit too.
+		static IEnumerable<Collider> Query(int layerMask)
 		{
 			foreach (Collider c in Live())
-				if (0 != (layerMask & (1 << c.gameObject.layer)) && !(c.isTrigger && query == QueryTriggerInteraction.Ignore)) yield return c;
+				if (0 != (layerMask & (1 << c.gameObject.layer))) yield return c;
 		}
 
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
 		{
-			foreach (Collider c in Query(layerMask, queryTriggerInteraction))
+			foreach (Collider c in Query(layerMask))
 				if (c.Gap(position) <= radius) return true;
 			return false;
 		}
@@ -92,7 +93,7 @@ namespace UnityEngine
 			Collider found = null;
 			if (direction == Vector3.zero) return false;
 			if (float.IsInfinity(maxDistance)) maxDistance = 1e6f;
-			foreach (Collider c in Query(layerMask, queryTriggerInteraction))
+			foreach (Collider c in Query(layerMask))
 			{
 				if (c.Gap(origin) <= radius) continue;
 				// Distance to a convex shape along a line is convex: find its minimum, then the first point within radius.
@@ -111,10 +112,7 @@ namespace UnityEngine
 				}
 				if (hi < best) { best = hi; found = c; }
 			}
-			if (null == found) return false;
-			Vector3 at = origin + direction * best, p = found.Closest(at);
-			hitInfo = new RaycastHit { collider = found, distance = best, point = p, normal = (at - p).normalized };
-			return true;
+			return null != found;
 		}
 	}
 
@@ -123,11 +121,10 @@ namespace UnityEngine
 		bool on = true;
 		public bool enabled { get { return on; } set { on = value; if (!value) Physics.Drop(this); } }
 		public bool isTrigger;
-		public Vector3 center;
 
 		void OnDisable() { Physics.Drop(this); }
 
-		internal Vector3 WorldCenter() { return transform.TransformPoint(center); }
+		internal Vector3 WorldCenter() { return transform.position; }
 
 		internal virtual Vector3 Extents() { return Vector3.zero; }
 
@@ -187,31 +184,23 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public float mass = 1f;
 		public bool isKinematic;
-		Vector3 accel, kick;
+		Vector3 accel;
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (mode == ForceMode.Force) accel += force / mass;
-			else if (mode == ForceMode.Acceleration) accel += force;
-			else if (mode == ForceMode.Impulse) kick += force / mass;
-			else kick += force;
-		}
+		// A force on a body of unit mass.
+		public void AddForce(Vector3 force) { accel += force; }
 
 		internal void Step(float dt)
 		{
 			if (!isKinematic)
 			{
-				velocity += accel * dt + kick;
+				velocity += accel * dt;
 				transform.position += velocity * dt;
 			}
-			accel = kick = Vector3.zero;
+			accel = Vector3.zero;
 		}
 	}
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return par == null ? ls : Vector3.Scale(par.lossyScale, ls); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -41,8 +40,9 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
+		// Setting the parent keeps the world position, rotation and scale.
 		public Transform parent { get { return par; } set { SetParent(value); } }
-		public void SetParent(Transform p, bool worldPositionStays = true)
+		void SetParent(Transform p)
 		{
 			if (p == null) p = null;
 			if (p == par) return;
@@ -52,13 +52,10 @@ namespace UnityEngine
 			Vector3 wp = position, wsc = lossyScale;
 			Quaternion wr = rotation;
 			Attach(p);
-			if (worldPositionStays)
-			{
-				position = wp;
-				rotation = wr;
-				var s = p == null ? Vector3.one : p.lossyScale;
-				ls = new Vector3(Div(wsc.x, s.x), Div(wsc.y, s.y), Div(wsc.z, s.z));
-			}
+			position = wp;
+			rotation = wr;
+			var s = p == null ? Vector3.one : p.lossyScale;
+			ls = new Vector3(Div(wsc.x, s.x), Div(wsc.y, s.y), Div(wsc.z, s.z));
 			gameObject.ActiveChanged(was);
 		}
 		internal void Attach(Transform p)

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI) and events (UnityEngine.Events). Nothing is drawn:
 // graphics hold their colour and text, controls their state. CrossFadeAlpha sets the target alpha at once.
 // Turning a Toggle on turns off the other enabled toggles under the same root that share its ToggleGroup;
-// the last one on stays on unless the group allowSwitchOff. Each change calls onValueChanged.
+// the last one on stays on. Each change calls onValueChanged.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -14,7 +14,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
 		internal UnityEvent Copy() => new UnityEvent { calls = new List<UnityAction>(calls) };
 	}
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
 		internal UnityEvent<T0> Copy() => new UnityEvent<T0> { calls = new List<UnityAction<T0>>(calls) };
 	}
@@ -54,7 +52,7 @@ namespace UnityEngine.UI
 		public float value { get => v; set => v = Mathf.Clamp01(value); }
 	}
 
-	public class ToggleGroup : Behaviour { public bool allowSwitchOff; }
+	public class ToggleGroup : Behaviour { }
 
 	public class Toggle : Behaviour
 	{
@@ -69,7 +67,7 @@ namespace UnityEngine.UI
 			{
 				if (on == value) return;
 				Toggle[] others = null == group ? new Toggle[0] : System.Array.FindAll(transform.root.GetComponentsInChildren<Toggle>(), t => t != this && t.group == group && t.enabled);
-				if (!value && null != group && !group.allowSwitchOff && !System.Array.Exists(others, t => t.on)) return;
+				if (!value && null != group && !System.Array.Exists(others, t => t.on)) return;
 				on = value;
 				if (on) foreach (Toggle t in others) t.isOn = false;
 				onValueChanged.Invoke(on);
