@@ -83,36 +83,27 @@ namespace UnityEngine
 			return false;
 		}
 
-		// The nearest hit of a sphere moved from origin along direction; colliders the sphere already
+		// Whether a sphere moved from origin along direction hits a collider; colliders the sphere already
 		// overlaps at the origin are not reported (as in the engine).
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
 		{
 			hitInfo = default(RaycastHit);
 			direction = direction.normalized;
-			float best = float.PositiveInfinity;
-			Collider found = null;
 			if (direction == Vector3.zero) return false;
 			if (float.IsInfinity(maxDistance)) maxDistance = 1e6f;
 			foreach (Collider c in Query(layerMask))
 			{
 				if (c.Gap(origin) <= radius) continue;
-				// Distance to a convex shape along a line is convex: find its minimum, then the first point within radius.
+				// Distance to a convex shape along a line is convex: find its minimum and compare it with the radius.
 				float lo = 0f, hi = maxDistance;
 				for (int k = 0; k < 100; k++)
 				{
 					float m1 = lo + (hi - lo) / 3f, m2 = hi - (hi - lo) / 3f;
 					if (c.Gap(origin + direction * m1) <= c.Gap(origin + direction * m2)) hi = m2; else lo = m1;
 				}
-				if (c.Gap(origin + direction * lo) > radius) continue;
-				hi = lo; lo = 0f;
-				for (int k = 0; k < 60; k++)
-				{
-					float m = (lo + hi) / 2f;
-					if (c.Gap(origin + direction * m) <= radius) hi = m; else lo = m;
-				}
-				if (hi < best) { best = hi; found = c; }
+				if (c.Gap(origin + direction * lo) <= radius) return true;
 			}
-			return null != found;
+			return false;
 		}
 	}
 
