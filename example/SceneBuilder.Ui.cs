@@ -200,10 +200,8 @@ public static partial class SceneBuilder
 		UnityAction[] restart = {
 			s.EndGame.OnRestartClick, () => gui.ClosePanel(pause), () => gui.ClosePanel(end), s.EndGame.OnPanelFinishedDeactivating, () => hud.SetActive(true),
 			s.Destruction.OnRestart, () => game.RestartGame(true), () => curtains.SetActive(true), s.Curtains.OpenCurtains };
-		// The store needs a character, so it is offered only back at the menu after a round.
-		GameObject storeButton = Btn(s, menu, "store", () => store.SetActive(true), () => game.showStore(true)).gameObject;
-		storeButton.SetActive(false);
-		UnityAction[] toMenu = { () => gui.ClosePanel(pause), () => gui.ClosePanel(hud), () => game.backToMainMenu(true), () => storeButton.SetActive(true) };
+		Btn(s, menu, "store", () => store.SetActive(true), () => game.showStore(true));
+		UnityAction[] toMenu = { () => gui.ClosePanel(pause), () => gui.ClosePanel(hud), () => game.backToMainMenu(true) };
 		Btn(s, menu, "play", () => hud.SetActive(true), s.Destruction.OnStartGame, () => gui.ClosePanel(menu),
 			() => game.StartGame(false), () => curtains.SetActive(true), s.Curtains.OpenCurtains);
 		Btn(s, menu, "scrapbook", () => book.SetActive(true), s.Scrapbook.UpdateEntries);

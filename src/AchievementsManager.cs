@@ -143,10 +143,10 @@ public class AchievementsManager : MonoBehaviour
 		// The threshold is a fraction, 0.25, which means 25 percent of max.
 		if(Horse.instance.GetEvilPowerAsPercentOfMax() <= 0.25f)
 		{
-			// Converts area to acres with the same factor DataManager uses. For example, 40469
-			// area units give 40469 × 0.0002471055 ≈ 10 acres, which is this achievement's
+			// Converts area to acres with the same factor DataManager uses. For example, 10117
+			// area units give 10117 × 4 × 0.0002471055 ≈ 10 acres, which is this achievement's
 			// threshold.
-			voidAcresOpenedWhileLessThan25Percent += surfaceArea * 0.0002471055f;
+			voidAcresOpenedWhileLessThan25Percent += surfaceArea * 4.0f * 0.0002471055f;
 			CheckAchievementLivinOnTheEdge();
 		}
 

@@ -272,6 +272,11 @@ public class BasicEffect : ActOnDisable
 			m_TargetGameObject = TargetGameObject;
 			m_TargetGameObjectExists = true;
 		}
+		else
+		{
+			m_TargetGameObject = null;
+			m_TargetGameObjectExists = false;
+		}
 
 		// This requires a non-null TargetGameObject.
 		if(UseTargetGameObjectPosition)

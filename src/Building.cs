@@ -166,6 +166,7 @@ public class Building : MonoBehaviour
 	/// </summary>
 	void OnSpawn() {
 		isCollapsing = false;
+		timerDamageAllowed = null;
 		// Dynamic masks are only created at collapse. A fixed mask is announced here instead.
 		if(! useDynamicMask && null != mySpriteMask) {
 			Messenger<SpriteMask>.BroadcastToAllListeners(MsgKeys.SpriteMaskSpawned, ref mySpriteMask);

@@ -110,7 +110,7 @@ public class DataManager : MonoBehaviour
 
 	public float getHighScoreAreaVoidedInAcres()
 	{
-		return getHighScoreAreaVoided() * 0.0002471055f;
+		return getHighScoreAreaVoided() * 4.0f * 0.0002471055f;
 	}
 
 	public void addToScoreAreaVoided(float amount)
@@ -162,7 +162,7 @@ public class DataManager : MonoBehaviour
 	 */
 	public float getScoreAreaVoidedInAcres()
 	{
-		return scoreAreaVoided * 0.0002471055f;
+		return scoreAreaVoided * 4.0f * 0.0002471055f;
 	}
 
 	public int getPlayCount()

@@ -344,8 +344,10 @@ public class GameManager : MonoBehaviour {
 		}
 		
 		// Hides the character while the store is open; closing it respawns first so a newly chosen
-		// character is the one reactivated.
-		Utilities.ActiveRecursively(character.transform, !show);
+		// character is the one reactivated. Before the first round there is no character yet.
+		if (null != character) {
+			Utilities.ActiveRecursively(character.transform, !show);
+		}
 	}
 
 	public void upgradePowerUp(PowerUpTypes powerUpType) {

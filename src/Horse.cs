@@ -126,9 +126,9 @@ public class Horse : StateMachine
         {
             if (Utilities.IsInLayerMask(other.gameObject, GameManager.instance.layerAntiHorse) || Utilities.IsInLayerMask(other.gameObject, GameManager.instance.layerGuardians))
             {
-                // A null timer means no hit has landed yet, so the first contact does damage at
-                // once. After that, OnTriggerStay handles repeats through this timer.
-                if (null == timerDamageAllowed)
+                // A null or elapsed timer means no hit is cooling down, so the contact does damage
+                // at once. While inside, OnTriggerStay handles repeats through this timer.
+                if (null == timerDamageAllowed || timerDamageAllowed.GetIsElapsed())
                 {
                     // The damage message goes to the collider's parent, so every antiHorse or
                     // guardian collider must have a parent transform.

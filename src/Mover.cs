@@ -22,6 +22,7 @@ public class Mover : MonoBehaviour
     [Header("Direction Changes")] public GameObject[] objectsToFlip;
     public ParticleSystem[] fxToFlip;
     public bool holdCurrentFacing;
+    private bool fxFlippedLeft;
 
     public bool isReadyToMove = false;
     protected bool stopCommandIssued = false;
@@ -180,12 +181,13 @@ public class Mover : MonoBehaviour
                 thisTransform.rotation = newRotation;
             }
 
-            if (fxToFlip != null)
+            if (fxToFlip != null && fxFlippedLeft != (currentYaw < 0f))
             {
+                fxFlippedLeft = currentYaw < 0f;
                 foreach (ParticleSystem fx in fxToFlip)
                 {
-                    // Negates start rotation on every call, so calling this twice without a
-                    // direction change undoes the flip.
+                    // Negates start rotation only when the facing changes, so repeated calls
+                    // keep the flip.
                     fx.startRotation = -fx.startRotation;
                 }
             }

@@ -20,8 +20,8 @@ public class MoverAtoB : Mover {
 	public Vector3 movementSwaggleTowardsTarget = Vector3.zero;	//only when target object is targetting
 	Vector3 movementSwaggleCurrent;
 	/// <summary>
-	/// Heading is always derived from this offset, not from the current distance to wayPoint, so
-	/// direction is fixed when the target is set.
+	/// Without swaggle the heading is derived from this offset, not from the current distance to
+	/// wayPoint, so direction is fixed when the target is set.
 	/// </summary>
 	Vector3 waypointOffsetFromCurrent;
 	bool waypointReached = false;
@@ -42,8 +42,8 @@ public class MoverAtoB : Mover {
 	}
 
 	/// <summary>
-	/// Only clears readiness and acceleration; wayPoint stays, so the arrival check keeps firing
-	/// while the mover stays inside tolerance.
+	/// Only clears readiness and acceleration; wayPoint stays, and the arrival check fires again
+	/// only after the mover has left tolerance or a new target is set.
 	/// </summary>
 	public void OnEndOfPathReached() {
 		isReadyToMove = false;
@@ -101,9 +101,10 @@ public class MoverAtoB : Mover {
 				}
 			}
 
-			// The swaggle is added to a unit vector and the sum is not normalized, so large
-			// swaggle values dominate the direction.
-			headingToMoveTo = movementSwaggleCurrent + waypointOffsetFromCurrent.normalized;
+			// The swaggle is added to a unit vector toward wayPoint from where the mover is now, so
+			// it steers back after drifting; the sum is not normalized, so large swaggle values
+			// dominate the direction.
+			headingToMoveTo = movementSwaggleCurrent + (wayPoint - thisTransform.position).normalized;
 		} else {
 			headingToMoveTo = waypointOffsetFromCurrent.normalized;
 		}
@@ -138,11 +139,12 @@ public class MoverAtoB : Mover {
 	/// deactivate if waypoint/target reached
 	/// </summary>
 	void CheckIfEndOfPathReached() {
+		bool wasReached = waypointReached;
 		//distance is square root so do once at top
 		waypointReached = (Vector3.Distance(thisTransform.position, wayPoint) < waypointTolerance);
 		// Broadcast comes before OnEndOfPathReached, so listeners still see the mover as ready to
 		// move.
-		if (waypointReached) {
+		if (waypointReached && !wasReached) {
 			Messenger.Broadcast(gameObject, MsgKeys.WaypointReached);
 			OnEndOfPathReached();
 		}

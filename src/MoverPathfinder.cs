@@ -139,7 +139,8 @@ public class MoverPathfinder : Mover {
 				}
 			}
 		} else {
-			
+			// Nothing to confirm, so a new automatic path may be asked for.
+			isFuturePathFullyConfirmed = true;
 			Debug.LogWarning("Path error: " + p.error.ToString());
 		}
 	}
@@ -273,6 +274,8 @@ public class MoverPathfinder : Mover {
 
 
 	void OnBridgePathCreateComplete(Path p) {
+		isCalculatingFuturePath = false;
+
 		//error check
 		if (!p.error) {
 
@@ -382,6 +385,8 @@ public class MoverPathfinder : Mover {
 
 				} else if( null != myFuturePath ) {
 					myFutureVectorPath = myFuturePath.vectorPath;
+				} else {
+					myFutureVectorPath = null;
 				}
 				
 				//don't update if path doesn't exist

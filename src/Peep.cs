@@ -227,6 +227,8 @@ public class Peep : MonoBehaviour
 	public virtual void OnSpawn()
 	{
 		isAlive = true;
+		// A despawn still pending from a previous life would end this one.
+		CancelInvoke("Despawn");
 		// Re-armed on each spawn because assigning a spawn node turns it off.
 		despawnOnCullableTriggerExit = true;
 

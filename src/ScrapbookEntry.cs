@@ -132,10 +132,9 @@ public class ScrapbookEntry : MonoBehaviour
 
                 if (null != myRectTransform)
                 {
-                    // Each refresh rotates again by up to rotateAroundZ degrees on top of the
-                    // current rotation, so tilt builds up over repeated refreshes.
+                    // Each refresh sets a new tilt of up to rotateAroundZ degrees either way.
                     float randomRotation = Random.Range(-rotateAroundZ, rotateAroundZ);
-                    myRectTransform.Rotate(Vector3.forward, randomRotation);
+                    myRectTransform.localRotation = Quaternion.AngleAxis(randomRotation, Vector3.forward);
                 }
 
                 if (null != imageBGFrame)

@@ -348,6 +348,8 @@ public class Spawner : MonoBehaviour
 
     protected void DelayedSpawnAtPosition()
     {
+        // A retry spawns only while Spawn would, so it stops once spawning ends.
+        if( false == isSpawningActive || ( null != spawnerConditions && false == spawnerConditions.AreConditionsMet() ) ) { return; }
         SpawnAtPosition( delaySavePosition, delaySaveSortOrder );
     }
 

@@ -90,6 +90,47 @@ public class CityTests
 	}
 
 	[Fact]
+	public void BuildingHitOnceThenPooledTakesItsNewColourWhenSpawnedAgain()
+	{
+		Scene s = Play.Round(sc => sc.BuildingPrefab.GetComponent<Spawnable>().startingHitPoints = 100);
+		Vector3 lot = new Vector3(600f, 600f, 0f);	// away from the city
+		Transform b = PoolBoss.Spawn(s.BuildingPrefab.transform, lot, Quaternion.identity);
+		GameObject hoof = Hoof(lot);
+		Host.Run(0.1f);
+		Assert.Equal(99, b.GetComponent<Spawnable>().GetHitPoints());
+		hoof.transform.position = lot + new Vector3(0f, 100f, 0f);
+		Host.Run(1.5f);	// the flash is over
+
+		PoolBoss.Despawn(b);
+		Assert.Same(b, PoolBoss.Spawn(s.BuildingPrefab.transform, lot, Quaternion.identity));
+		Color fresh = new Color(0.2f, 0.4f, 0.6f, 1f);
+		Messenger<Color>.Broadcast(b.gameObject, MsgKeys.ApplyColor, ref fresh);	// as a spawner colours its spawns
+		Host.Run(0.1f);
+		Assert.Equal(fresh, b.GetComponent<Building>().spriteBG.color);
+	}
+
+	[Fact]
+	public void FailedSpawnSearchIsRetriedOnlyWhileTheRoundLasts()
+	{
+		Transform spawned = null;
+		LayerMask streets = 0;
+		Scene s = Play.Round(sc => {
+			spawned = new GameObject("Spawned").transform;
+			spawned.parent = sc.Root.transform;
+			sc.PeepSpawner.assignToParentTransform = spawned;
+			streets = sc.PeepSpawner.m_CollisionFilter;
+			sc.PeepSpawner.m_CollisionFilter = ~0;	// its own box too: no spot is ever free
+		});
+		Host.Run(2f);
+		Assert.Empty(spawned.GetComponentsInChildren<Peep>());
+		Play.Click(s, "pause");
+		Play.Click(s, "menu");
+		s.PeepSpawner.m_CollisionFilter = streets;
+		Host.Run(1f);
+		Assert.Empty(spawned.GetComponentsInChildren<Peep>());
+	}
+
+	[Fact]
 	public void BlockSpawnsItsBuildingsOnceInViewAndCullsThemWhenTheCullerLeaves()
 	{
 		Scene s = Play.Round(sc => Play.HorseAt(sc, Vector3.zero));
@@ -159,6 +200,7 @@ public class CityTests
 		float area = voidable.GetSurfaceArea();
 		Assert.Equal(SceneBuilder.BlockSize * SceneBuilder.BlockSize, area);
 		Assert.Equal(area, s.Data.getScoreAreaVoided());
+		Assert.Equal(area * 4f * 2.471055e-4f, s.Data.getScoreAreaVoidedInAcres(), 3);	// one unit is 4 square metres
 		Assert.Equal(area * 2.471055e-4f, s.Horse.GetVoidPowerCurrent(), 3);
 
 		hoof.transform.position = new Vector3(60f, 300f, 0f);	// out of the block and back in

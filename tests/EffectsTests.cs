@@ -60,7 +60,7 @@ public class EffectsTests
 	}
 
 	[Fact]
-	public void EffectAttachedToItsSourceIsParentedToIt()
+	public void EffectAttachedToItsSourceOrTargetIsParentedToIt()
 	{
 		Scene s = Play.NewScene();
 		BasicEffect prefab = Fx(s, "FX Aura", 0.5f, true);
@@ -68,6 +68,16 @@ public class EffectsTests
 		GameObject source = Source(s, 30f, 20f);
 		BasicEffect e = BasicEffect.PlayEffect(source, prefab);
 		Assert.Same(source.transform, e.transform.parent);
+
+		// Reused from the pool without a target, it no longer follows the last play's target.
+		BasicEffect mark = Fx(s, "FX Mark", 0.2f);
+		mark.m_AttachToTarget = true;
+		GameObject target = Source(s, -30f, 0f);
+		e = BasicEffect.PlayEffect(source, mark, true, target, false, Vector3.zero, false);
+		Assert.Same(target.transform, e.transform.parent);
+		Assert.True(Pooled(e, 1f));
+		Assert.Same(e, BasicEffect.PlayEffect(source, mark));
+		Assert.Same(s.Game.fxManager, e.transform.parent);
 	}
 
 	[Fact]

@@ -365,12 +365,17 @@ public class EngineTests
 	{
 		MoverAtoB mover = null;
 		GameObject body = null;
+		ParticleSystem dust = null;
 		Play.NewScene(sc => {
 			GameObject go = Add(sc.Root, "Cart", 100f, 0f);
 			body = Add(go, "Body");
+			dust = body.AddComponent<ParticleSystem>();
+			dust.startRotation = 0.5f;
 			mover = go.AddComponent<MoverAtoB>();
 			mover.wayPoint = new Vector3(1000f, 0f, 0f);
 			mover.objectsToFlip = new[] { body };
+			mover.fxToFlip = new[] { dust };
+			mover.recalcSwaggleInterval = 0.1f;
 		});
 		int arrived = 0;
 		Messenger.AddListener(mover.gameObject, MsgKeys.WaypointReached, () => arrived++);
@@ -379,11 +384,21 @@ public class EngineTests
 		Host.Frame();
 		Near(new Vector3(-1f, 0f, 0f), mover.GetHeading(), 1e-4f);
 		Assert.True(Mathf.Abs(body.transform.rotation.eulerAngles.y - 180f) < 1f);	// faces left
+		Assert.Equal(-0.5f, dust.startRotation);
+		Host.Frame();
+		Assert.Equal(-0.5f, dust.startRotation);	// still facing left: flipped once
 		Assert.Equal(0, arrived);
 		// Its owner moves it along the heading each step, as Peep does.
 		Assert.True(Play.RunUntil(() => { mover.DoMovement(); return arrived > 0; }, 3f));
 		Assert.InRange(mover.transform.position.x, 57f, 63f);
 		Assert.False(mover.IsReadyToMove());
+
+		// A sideways swaggle pushes it off the line; it steers back to the waypoint from where it is.
+		mover.useMovementSwaggle = true;
+		mover.movementSwaggleMin = mover.movementSwaggleMax = new Vector3(0f, 0.5f, 0f);
+		mover.SetTargetAbsolute(new Vector3(30f, 0f, 0f));
+		mover.isReadyToMove = true;
+		Assert.True(Play.RunUntil(() => { mover.DoMovement(); return arrived > 1; }, 8f), "missed the waypoint at " + mover.transform.position);
 		Assert.Empty(Host.Exceptions);
 	}
 }

@@ -62,6 +62,29 @@ public class GuardTests
 	}
 
 	[Fact]
+	public void GuardiansHurtTheHorseOnEachEntryOnceTheLastHitHasCooled()
+	{
+		Scene s = Play.Round(PeepTests.Quiet);
+		Horse h = s.Horse;
+		GameObject guard = new GameObject("Guard");
+		GameObject zone = new GameObject("Zone") { layer = SceneBuilder.LayerGuardians };
+		zone.transform.parent = guard.transform;
+		SphereCollider c = zone.AddComponent<SphereCollider>();
+		c.radius = 3f;
+		c.isTrigger = true;
+		int hits = 0;
+		Messenger<float>.AddListener(s.Game.gameObject, MsgKeys.PlayerDamaged, (ref float d) => hits++);
+		for (int i = 1; i <= 2; i++)
+		{
+			guard.transform.position = h.transform.position;
+			Host.Run(0.1f);
+			Assert.Equal(i, hits);
+			guard.transform.position = h.transform.position + new Vector3(100f, 0f, 0f);
+			Host.Run(0.5f);
+		}
+	}
+
+	[Fact]
 	public void DyingHelicoptersAddTheirValueAndEarnTheAchievementOnce()
 	{
 		Scene s = Play.Round(PeepTests.Quiet);

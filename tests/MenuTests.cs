@@ -1,5 +1,6 @@
 // The menus around a round: how to play, the scrapbook, the store and power-ups, the version text
 // (J12, J13, J14 version, J15).
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -97,9 +98,15 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void StoreAfterARoundHidesTheHorseAndSelectsOwnedCharacters()
+	public void StoreAtLaunchAndAfterARoundHidesTheHorseAndSelectsOwnedCharacters()
 	{
-		Scene s = Play.Round();
+		Scene s = Play.NewScene();
+		StringWriter said = new StringWriter();
+		Commands.Click(s, "store", said);	// no horse yet to hide
+		Commands.Click(s, "closestore", said);
+		Assert.Equal("", said.ToString());
+		Play.Click(s, "play");
+		Host.Run(3f);
 		Play.Click(s, "pause");
 		Play.Click(s, "menu");
 		Horse statue = s.Horse;

@@ -77,6 +77,41 @@ public class PeepTests
 	}
 
 	[Fact]
+	public void PathfinderAsksForNewAutoPathsAfterAnErrorOrADrawnPath()
+	{
+		Scene s = Play.Round(x => { Quiet(x); Play.HorseAt(x, Vector3.zero); });
+		MoverPathfinder m = Spawn(s.PeepPrefab, new Vector3(-240f, -240f, 0f)).GetComponent<MoverPathfinder>();
+		m.OnEndOfPathReached();	// its spawn path done
+		GameObject island = new GameObject("Island");	// a road node linked to none: no path there
+		island.transform.position = new Vector3(900f, 900f, 0f);
+		((PointGraph)s.Graph.graphs[0]).AddNode(island.transform.position);
+		m.targetObject = island;
+		m.OnCalculateNewFuturePath();
+		Assert.True(m.IsReadyForNewAutoPath());
+
+		m.targetObject = null;
+		m.OnNewCustomPath(new Vector3(-240f, -120f, 0f));
+		m.OnConfirmFutureCustomPathAsCurrent();
+		Assert.False(m.IsCalculatingFuturePath());
+		Assert.True(m.HasCurrentVectorPath());
+	}
+
+	[Fact]
+	public void PeepDespawnedWhileLingeringIsNotDespawnedAgainInItsNextLife()
+	{
+		Scene s = Play.Round(x => { Quiet(x); Play.HorseAt(x, Vector3.zero); });
+		Peep p = Spawn(s.PeepPrefab, new Vector3(2f, 0f, 0f));
+		Host.Frame();
+		Assert.False(p.IsAlive());
+		Play.Click(s, "pause");
+		Play.Click(s, "restart");	// despawned while it lingers
+		Assert.False(p.gameObject.activeSelf);
+		Assert.Same(p, Spawn(s.PeepPrefab, new Vector3(50f, 0f, 0f)));
+		Host.Run(p.lingerAfterDeathTime + 0.5f);
+		Assert.True(p.gameObject.activeSelf && p.IsAlive());
+	}
+
+	[Fact]
 	public void PeepThatSeesTheHorsesAuraFleesAndSpeaks()
 	{
 		Scene s = Play.Round(Quiet);

@@ -76,6 +76,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Pending { owner = this, name = methodName, due = Time.time + time, seq = ++Host.seq }); }
+		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(p => p.owner == this && p.name == methodName); }
 
 		// Runs to the first yield now; then resumed by the loop. Deactivating or destroying the object stops it.
 		public Coroutine StartCoroutine(IEnumerator routine)

@@ -75,7 +75,6 @@ namespace UnityEngine
 			var d = worldPosition - position;
 			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, Vector3.up);
 		}
-		public void Rotate(Vector3 axis, float angle) { localRotation = lr * Quaternion.AngleAxis(angle, axis); }
 	}
 
 	// A UI object's transform: anchoredPosition is the local x/y (anchors at the parent's pivot); the rect is
