@@ -115,9 +115,7 @@ public class CityTests
 		Transform spawned = null;
 		LayerMask streets = 0;
 		Scene s = Play.Round(sc => {
-			spawned = new GameObject("Spawned").transform;
-			spawned.parent = sc.Root.transform;
-			sc.PeepSpawner.assignToParentTransform = spawned;
+			spawned = PeepTests.Collect(sc);	// police need 15 s of play, so only peeps could come
 			streets = sc.PeepSpawner.m_CollisionFilter;
 			sc.PeepSpawner.m_CollisionFilter = ~0;	// its own box too: no spot is ever free
 		});
