@@ -57,8 +57,8 @@ public class CityBlock : MonoBehaviour {
 	/// Sends SetVoidState false and restarts the building count for the new game.
 	/// </summary>
 	void OnStartGamePhase1() {
-		bool unvoid = false;
-		Messenger<bool>.Broadcast(gameObject, MsgKeys.SetVoidState, ref unvoid);
+		bool newVoidState = false;
+		Messenger<bool>.Broadcast(gameObject, MsgKeys.SetVoidState, ref newVoidState);
 		numberOfSpawnedBuildings = 0;
 	}
 	
@@ -94,8 +94,8 @@ public class CityBlock : MonoBehaviour {
 					return;
 				}
 				
-				bool unvoid = true;
-				Messenger<bool>.Broadcast(gameObject, MsgKeys.SetVoidState, ref unvoid);
+				bool newVoidState = true;
+				Messenger<bool>.Broadcast(gameObject, MsgKeys.SetVoidState, ref newVoidState);
 
 				CityBlock cityBlock = this;
 				float surfaceArea = myVoidable.GetSurfaceArea();

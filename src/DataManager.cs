@@ -235,9 +235,9 @@ public class DataManager : MonoBehaviour
 		return StaticData.instance.getPowerUpPrefab(powerUpType);
 	}
 
-	public int getPowerUpLevel(PowerUpTypes powerUpTypes)
+	public int getPowerUpLevel(PowerUpTypes powerUpType)
 	{
-		return currentPowerupLevel[(int)powerUpTypes];
+		return currentPowerupLevel[(int)powerUpType];
 	}
 
 	public float getPowerUpLength(PowerUpTypes powerUpType)

@@ -14,7 +14,7 @@ public class CoroutineData
 		duration = 0;
 	}
 
-	public void calcuateNewDuration()
+	public void calculateNewDuration()
 	{
 		// Subtracts the time elapsed since startTime. The caller must reset startTime before
 		// calling again, or the same time is subtracted twice.

@@ -149,12 +149,12 @@ public class FollowXYSmooth : MonoBehaviour
 
                 if (m_UsePhysics && null != GetComponent<Rigidbody>() )
                 {
-                    Vector3 ForceMagnitude = NextLocation - gameObject.transform.position;
+                    Vector3 force = NextLocation - gameObject.transform.position;
                     // Force stays in the XY plane.
-                    ForceMagnitude.z = 0;
-                    ForceMagnitude.Normalize();
-                    ForceMagnitude *= m_MovementForceMagnitude; 
-                    GetComponent<Rigidbody>().AddForce(ForceMagnitude);
+                    force.z = 0;
+                    force.Normalize();
+                    force *= m_MovementForceMagnitude; 
+                    GetComponent<Rigidbody>().AddForce(force);
                 }
                 // The destination is still set with physics on, though Move ignores it then.
                 SetPosition(NextLocation);

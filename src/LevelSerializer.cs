@@ -51,8 +51,8 @@ public class LevelSerializer : MonoBehaviour
       if (prefabIndex >=0 && prefabIndex < m_PrefabList.Length)
       {
         // Per-object key root; for example, prefix L1 and index 3 give L1,3.
-        string proto = m_LevelPrefix + "," + i;
-        Messenger<string, int>.Broadcast(Utilities.InstantiatePrefab(m_PrefabList[prefabIndex]), "LoadFromString", ref proto, ref ver);
+        string keyRoot = m_LevelPrefix + "," + i;
+        Messenger<string, int>.Broadcast(Utilities.InstantiatePrefab(m_PrefabList[prefabIndex]), "LoadFromString", ref keyRoot, ref ver);
       }
     }
     foreach (string field in m_GlobalMessageFields)
@@ -94,8 +94,8 @@ public class LevelSerializer : MonoBehaviour
       int prefabIndex = GetPrefabIndexFromObject(iter);
       PlayerPrefs.SetInt(m_LevelPrefix + m_PrefabIndexKey + i, prefabIndex);
       
-      string proto = m_LevelPrefix + "," + i;
-      Messenger<string, int>.Broadcast(iter, "SaveToString", ref proto, ref m_Version);
+      string keyRoot = m_LevelPrefix + "," + i;
+      Messenger<string, int>.Broadcast(iter, "SaveToString", ref keyRoot, ref m_Version);
     }
     foreach (string field in m_GlobalMessageFields)
     {

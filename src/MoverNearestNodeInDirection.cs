@@ -46,10 +46,10 @@ public class MoverNearestNodeInDirection : Mover {
 		startPosition = thisTransform.position;
 
 		if (null != cachedTargetNode) {
-			Vector3 distanceToCachedTargetNode = (Vector3)cachedTargetNode.position - startPosition;
+			Vector3 offsetToCachedTargetNode = (Vector3)cachedTargetNode.position - startPosition;
 			// Within minDistanceToChangeNodes of the target node, that node becomes the start
 			// node, so the next search is made from it.
-			if (distanceToCachedTargetNode.magnitude < minDistanceToChangeNodes) {
+			if (offsetToCachedTargetNode.magnitude < minDistanceToChangeNodes) {
 				cachedStartNode = cachedTargetNode;
 			}
 		}

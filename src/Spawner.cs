@@ -231,7 +231,7 @@ public class Spawner : MonoBehaviour
             spawnerBoundsExtents = GetComponent<Collider>().bounds.extents;
         }
 
-        int recursiveCount = 0;
+        int attemptCount = 0;
         bool invalidPosition = true;
         // z is held at minus the size during the search and set to 0 only on success.
         resultPosition.z = -spawnLengthRadiusApprox;
@@ -299,7 +299,7 @@ public class Spawner : MonoBehaviour
             }
 
             // After 34 failed tests the search stops and returns false.
-            if( recursiveCount > 32 )
+            if( attemptCount > 32 )
             {
                 // "Spawner couldn't find a valid spawn position for "spawn here"!"
                 if( DebugManager.instance.debugMode )
@@ -309,10 +309,10 @@ public class Spawner : MonoBehaviour
                 return false;
             }
 
-            recursiveCount++;
+            attemptCount++;
         }
 
-        if( recursiveCount > 32 )
+        if( attemptCount > 32 )
         {
             return false;
         }

@@ -27,9 +27,9 @@ public class SpawnerTimer : MonoBehaviour
             if( m_SpawnTimer.GetIsElapsed() )
             {
                 m_SpawnTimer.Reset();
-                bool spawnBoolMenace = mySpawner.DoSpawn();
+                bool didSpawn = mySpawner.DoSpawn();
                 // It pauses only if DoSpawn succeeded; the spawner must call Resume to go on.
-                paused = ( m_pauseTimerWhileSpawnsAreAlive && spawnBoolMenace );
+                paused = ( m_pauseTimerWhileSpawnsAreAlive && didSpawn );
             }
         }
     }

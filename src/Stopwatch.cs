@@ -53,15 +53,15 @@ public class Stopwatch : MonoBehaviour
             // Records which side of the milestone the count was on before this step. The broadcast
             // then fires on the step that reaches or crosses it, for example milestone 5 with a
             // step from 4.99 to 5.01.
-            bool oldElapsed = m_Elapsed > milestoneToTriggerMethodAt;
+            bool wasPastMilestone = m_Elapsed > milestoneToTriggerMethodAt;
             m_Elapsed += Time.deltaTime * m_Scale;
             // if there is a set message to broadcast
             // and elapsed time is exactly equal or greater that desired milestone
             // broadcast the message.
             if (messageToBroadcast != null && messageToBroadcast.Length > 0) {
                 if (m_Elapsed == milestoneToTriggerMethodAt ||
-                    (oldElapsed && m_Elapsed <= milestoneToTriggerMethodAt) ||
-                    (!oldElapsed && m_Elapsed >= milestoneToTriggerMethodAt)) {
+                    (wasPastMilestone && m_Elapsed <= milestoneToTriggerMethodAt) ||
+                    (!wasPastMilestone && m_Elapsed >= milestoneToTriggerMethodAt)) {
                     Messenger.BroadcastToAllListeners(messageToBroadcast);
                 }
             }
