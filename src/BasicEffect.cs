@@ -79,7 +79,7 @@ public class BasicEffect : ActOnDisable
 
 		if(null == ReturnObject)
 		{
-			ReturnObject = Instantiate(Prefab, Position, Rotation) as BasicEffect;
+			ReturnObject = Instantiate(Prefab, Position, Rotation);
 			// m_ParentFX is what lets Destroy pool the instance instead of destroying it.
 			ReturnObject.m_ParentFX   = Prefab; 
 			ReturnObject.m_PrefabOffsetPosition = Prefab.transform.position;
@@ -330,7 +330,7 @@ public class BasicEffect : ActOnDisable
 
 		if(null != m_ChainEffect)
 		{
-			m_ChainEffectInstance = Instantiate(m_ChainEffect, transform.position, transform.rotation) as BasicEffect;
+			m_ChainEffectInstance = Instantiate(m_ChainEffect, transform.position, transform.rotation);
 			m_ChainEffectInstance.Play(SourceGameObject, SkipAudio);
 		}
 

@@ -7,7 +7,7 @@ using Pathfinding;
 /// </summary>
 public class MoverPathfinder : Mover {
 	//key vars
-	[HeaderAttribute("Pathfinding")]
+	[Header("Pathfinding")]
 	public bool autoConfirmFuturePathToCurrent = true;
 	public bool calculateNewPathAtEveryWaypoint = false;		//use to calculate new path every node
 	public bool checkPathsForNaNs = false;
@@ -505,7 +505,6 @@ public class MoverPathfinder : Mover {
 			return;
 		}
 
-		int i = 0;
 		// The list is copied first because it is cleared and refilled in place; removing items
 		// while iterating over it would throw.
 		Vector3[] pathArrayCopy = pathToCheck.vectorPath.ToArray();
@@ -516,7 +515,6 @@ public class MoverPathfinder : Mover {
 			} else {
 				pathToCheck.vectorPath.Add(tempVector);
 			}
-			i++;
 		}
 	}
 

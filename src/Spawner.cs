@@ -146,7 +146,7 @@ public class Spawner : MonoBehaviour
             gameObject.GetInstanceID() == SpawnerOrigin.GetInstanceID() )
         {
             m_NumSpawnablesAlive--;
-            if( m_NumSpawnablesAlive < 0f )
+            if( m_NumSpawnablesAlive < 0 )
             {
                 Debug.LogWarning( "NumSpawnablesAlive dropped below 0 somehow in " + gameObject.name + ", resetting to 0." );
                 m_NumSpawnablesAlive = 0;
@@ -289,7 +289,7 @@ public class Spawner : MonoBehaviour
             }
 
             // Any overlap with the filtered layers rejects the point.
-            invalidPosition = Physics.CheckSphere( resultPosition, spawnLengthRadiusApprox, (int)m_CollisionFilter );
+            invalidPosition = Physics.CheckSphere( resultPosition, spawnLengthRadiusApprox, m_CollisionFilter );
 
             // check the camera frustum as well, Is it in view? must still retest because may have collided with spawnables.
             if( false == invalidPosition && null != m_CameraToSpawnAwayFrom )

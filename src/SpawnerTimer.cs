@@ -43,7 +43,7 @@ public class SpawnerTimer : MonoBehaviour
     {
         // The interval is chosen once here; every later cycle reuses it until the next Reset.
         float t = Random.Range( m_SpawnTimeIntervalMin, m_SpawnTimeIntervalMax );
-        m_SpawnTimer = new Timer( t, false ) { };
+        m_SpawnTimer = new Timer( t, false );
         // The first wait is m_InitialDelay instead of the interval.
         m_SpawnTimer.SetRemaining( m_InitialDelay );
         paused = false;
